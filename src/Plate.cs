@@ -279,6 +279,15 @@ public class Plate : MonoBehaviour
     }
 
 
+    public void Start()
+    {
+        fpsInputController = player.GetComponent<FPSInputController>();
+        characterMotor = player.GetComponent<CharacterMotor>();
+        mouseLook1 = player.GetComponent<MouseLook>();
+        mouseLook2 = Camera.main.gameObject.GetComponent<MouseLook>();
+        PlayMusic();
+    }
+
     public void Update()
     {
 

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine's scripting API (UnityEngine), only the members that the scripts,
 // the Standard Assets replacements, the example and the tests call. No renderer, audio or physics
-// motion: what a player would see or hear is written as a line to Engine.log.
+// motion: what a player would see or hear is written as a line to Engine.log. Rotations are Euler
+// angles in degrees, applied about Z, then X, then Y, as in Unity; raycasts go by triangles,
+// overlap tests by world bounds, and the camera is a 60-degree perspective one.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -35,10 +37,7 @@ public static class Engine
     public static void Frame()
     {
         Coroutine[] running = coroutines.ToArray();
-        List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-        foreach (GameObject o in objects.ToArray())
-            if (o.activeSelf)
-                behaviours.AddRange(o.components.OfType<MonoBehaviour>().Where(m => m.enabled));
+        List<MonoBehaviour> behaviours = objects.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
         foreach (string method in new[] { "Start", "Update" })
             foreach (MonoBehaviour m in behaviours)
                 if (m.enabled && Alive(m) && (method == "Update" || !m.started))
@@ -76,18 +75,12 @@ public class Object
             Component clone = (Component)c.MemberwiseClone();
             clone.gameObject = copy;
             copy.components.Add(clone);
-        }
-        // References to the original object and its components point at the copy's, as in Unity.
-        foreach (Component clone in copy.components)
+            // References to the original object point at the copy, as in Unity.
             for (Type t = clone.GetType(); t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    object value = f.GetValue(clone);
-                    if (value == source)
+                    if (f.GetValue(clone) == source)
                         f.SetValue(clone, copy);
-                    else if (value is Component k && k.gameObject == source)
-                        f.SetValue(clone, copy.components[source.components.IndexOf(k)]);
-                }
+        }
         Engine.Say("made " + copy.name + " at " + position);
         return copy;
     }
@@ -260,12 +253,7 @@ public static class Screen
     public static bool lockCursor
     {
         get => locked;
-        set
-        {
-            if (value != locked)
-                Engine.Say(value ? "cursor locked" : "cursor freed");
-            locked = value;
-        }
+        set => Engine.Say((locked = value) ? "cursor locked" : "cursor freed");
     }
 }
 
@@ -363,4 +351,227 @@ public class AnimationCurve
         new AnimationCurve { timeStart = timeStart, valueStart = valueStart, timeEnd = timeEnd, valueEnd = valueEnd };
 
     public float Evaluate(float time) => valueStart + (valueEnd - valueStart) * Mathf.Clamp((time - timeStart) / (timeEnd - timeStart), 0, 1);
+}
+
+public struct Vector3
+{
+    public float x, y, z;
+
+    public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
+
+    public static Vector3 zero => new Vector3();
+
+    public float this[int i]
+    {
+        get => i == 0 ? x : i == 1 ? y : z;
+        set => _ = i == 0 ? x = value : i == 1 ? y = value : z = value;
+    }
+
+    public float sqrMagnitude => x * x + y * y + z * z;
+    public float magnitude => (float)Math.Sqrt(sqrMagnitude);
+    public Vector3 normalized => magnitude > 1e-5f ? this * (1 / magnitude) : zero;
+
+    public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+    public static Vector3 operator -(Vector3 a, Vector3 b) => a + b * -1;
+    public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+
+    internal static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+    internal static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+
+    public override string ToString() => FormattableString.Invariant($"({x:F1}, {y:F1}, {z:F1})");
+}
+
+// Holds Euler angles only: the scripts pass identity to Instantiate.
+public struct Quaternion
+{
+    public Vector3 eulerAngles;
+    public static Quaternion identity => new Quaternion();
+}
+
+public struct Ray
+{
+    public Vector3 origin, direction;
+
+    public Ray(Vector3 origin, Vector3 direction) => (this.origin, this.direction) = (origin, direction.normalized);
+}
+
+public struct RaycastHit
+{
+    public Vector3 point;
+    public Collider collider;
+    public int triangleIndex;
+    internal float distance;
+}
+
+public struct Bounds
+{
+    public Vector3 min, max;
+    public Vector3 size => max - min;
+}
+
+public class Transform : Component
+{
+    public Vector3 localPosition, localEulerAngles;
+    Transform parentTransform;
+
+    // Keeps the world position.
+    public Transform parent
+    {
+        get => parentTransform;
+        set
+        {
+            Vector3 world = position;
+            parentTransform = value;
+            position = world;
+        }
+    }
+
+    public Vector3 position
+    {
+        get => parentTransform == null ? localPosition : parentTransform.TransformPoint(localPosition);
+        set => localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value);
+    }
+
+    static Vector3 Turn(Vector3 v, int axis, float degrees)
+    {
+        double radians = degrees * Math.PI / 180;
+        float cos = (float)Math.Cos(radians), sin = (float)Math.Sin(radians), a = v[(axis + 1) % 3], b = v[(axis + 2) % 3];
+        v[(axis + 1) % 3] = a * cos - b * sin;
+        v[(axis + 2) % 3] = b * cos + a * sin;
+        return v;
+    }
+
+    public Vector3 TransformDirection(Vector3 d)
+    {
+        Vector3 e = localEulerAngles;
+        d = Turn(Turn(Turn(d, 2, e.z), 0, e.x), 1, e.y);
+        return parentTransform == null ? d : parentTransform.TransformDirection(d);
+    }
+
+    public Vector3 InverseTransformDirection(Vector3 d)
+    {
+        Vector3 e = localEulerAngles;
+        d = parentTransform == null ? d : parentTransform.InverseTransformDirection(d);
+        return Turn(Turn(Turn(d, 1, -e.y), 0, -e.x), 2, -e.z);
+    }
+
+    public Vector3 TransformPoint(Vector3 point) => position + TransformDirection(point);
+
+    public Vector3 InverseTransformPoint(Vector3 point) => InverseTransformDirection(point - position);
+
+    public void Translate(Vector3 translation) => position += TransformDirection(translation);
+
+    public void LookAt(Transform target)
+    {
+        Vector3 d = target.position - position;
+        d = parentTransform == null ? d : parentTransform.InverseTransformDirection(d);
+        localEulerAngles = new Vector3(-(float)Math.Asin(d.y / d.magnitude), (float)Math.Atan2(d.x, d.z), 0) * (float)(180 / Math.PI);
+    }
+}
+
+public class Mesh : Object
+{
+    public Vector3[] vertices, normals;
+    public int[] triangles;
+
+    public void RecalculateNormals()
+    {
+        normals = new Vector3[vertices.Length];
+        for (int i = 0; i < triangles.Length; i++)
+        {
+            int first = i - i % 3;
+            Vector3 a = vertices[triangles[first]];
+            normals[triangles[i]] += Vector3.Cross(vertices[triangles[first + 1]] - a, vertices[triangles[first + 2]] - a);
+        }
+        for (int i = 0; i < normals.Length; i++)
+            normals[i] = normals[i].normalized;
+    }
+}
+
+public class MeshFilter : Component
+{
+    public Mesh mesh;
+}
+
+public class Collider : Component
+{
+    public bool enabled = true;
+    internal Mesh shape;
+
+    public Bounds bounds
+    {
+        get
+        {
+            Vector3[] world = Array.ConvertAll(shape.vertices, transform.TransformPoint);
+            return new Bounds { min = new Vector3(world.Min(v => v.x), world.Min(v => v.y), world.Min(v => v.z)), max = new Vector3(world.Max(v => v.x), world.Max(v => v.y), world.Max(v => v.z)) };
+        }
+    }
+
+    // The nearest triangle that the ray crosses within maxDistance.
+    public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+    {
+        hitInfo = new RaycastHit { distance = maxDistance };
+        int[] t = shape.triangles;
+        for (int i = 0; enabled && gameObject.activeSelf && !destroyed && i < t.Length; i += 3)
+        {
+            Vector3 a = transform.TransformPoint(shape.vertices[t[i]]);
+            Vector3 edge1 = transform.TransformPoint(shape.vertices[t[i + 1]]) - a, edge2 = transform.TransformPoint(shape.vertices[t[i + 2]]) - a;
+            Vector3 p = Vector3.Cross(ray.direction, edge2), s = ray.origin - a, q = Vector3.Cross(s, edge1);
+            float det = Vector3.Dot(edge1, p), u = Vector3.Dot(s, p) / det, w = Vector3.Dot(ray.direction, q) / det, d = Vector3.Dot(edge2, q) / det;
+            if (u >= 0 && w >= 0 && u + w <= 1 && d >= 0 && d <= hitInfo.distance)
+                hitInfo = new RaycastHit { point = ray.origin + ray.direction * d, collider = this, triangleIndex = i / 3, distance = d };
+        }
+        return hitInfo.collider != null;
+    }
+}
+
+public class MeshCollider : Collider
+{
+    public Mesh sharedMesh
+    {
+        get => shape;
+        set => shape = value;
+    }
+}
+
+public static class Physics
+{
+    public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, float.MaxValue, -1);
+
+    public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
+    {
+        hitInfo = new RaycastHit { distance = distance };
+        foreach (Collider c in Colliders(layerMask))
+            if (c.Raycast(ray, out RaycastHit hit, hitInfo.distance))
+                hitInfo = hit;
+        return hitInfo.collider != null;
+    }
+
+    public static Collider[] OverlapSphere(Vector3 position, float radius) => OverlapSphere(position, radius, -1);
+
+    public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) =>
+        Array.FindAll(Colliders(layerMask), c =>
+        {
+            Bounds b = c.bounds;
+            Vector3 nearest = position;
+            for (int k = 0; k < 3; k++)
+                nearest[k] = Mathf.Clamp(position[k], b.min[k], b.max[k]);
+            return (nearest - position).sqrMagnitude <= radius * radius;
+        });
+
+    // Enabled colliders of active objects on the mask's layers.
+    static Collider[] Colliders(int layerMask) =>
+        Engine.objects.FindAll(o => (layerMask & 1 << o.layer) != 0 && o.activeSelf && o.collider != null && o.collider.enabled).ConvertAll(o => o.collider).ToArray();
+}
+
+public class Camera : Behaviour
+{
+    public static Camera main => Engine.objects.Find(o => o.tag == "MainCamera" && o.activeSelf)?.GetComponent<Camera>();
+
+    public Ray ScreenPointToRay(Vector3 position)
+    {
+        float scale = (float)Math.Tan(Math.PI / 6) / (Screen.height / 2f);
+        Vector3 direction = new Vector3((position.x - Screen.width / 2f) * scale, (position.y - Screen.height / 2f) * scale, 1);
+        return new Ray(transform.position, transform.TransformDirection(direction));
+    }
 }
