@@ -1,5 +1,4 @@
-// Replacements for Unity's Standard Assets scripts MouseLook, FPSInputController and CharacterMotor,
-// written from what Plate and the example need.
+// Replacements for Unity's Standard Assets scripts MouseLook, FPSInputController and CharacterMotor.
 using UnityEngine;
 
 // Turns its object about Y by "Mouse X", or about X by "Mouse Y" when vertical is set.

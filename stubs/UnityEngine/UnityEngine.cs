@@ -1,8 +1,6 @@
-// Stand-in for the Unity engine's scripting API (UnityEngine), only the members that the scripts,
-// the Standard Assets replacements, the example and the tests call. No renderer, audio or physics
-// motion: what a player would see or hear is written as a line to Engine.log. Rotations are Euler
-// angles in degrees, applied about Z, then X, then Y, as in Unity; raycasts go by triangles,
-// overlap tests by world bounds, and the camera is a 60-degree perspective one.
+// Stand-in for the Unity engine's API (UnityEngine): only what the scripts, the example and the tests
+// call. No renderer, audio or physics motion: what a player would see or hear is a line in Engine.log.
+// Rotations are Euler angles, applied about Z, then X, then Y, as in Unity.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,7 +17,6 @@ public static class Engine
     internal static List<Coroutine> coroutines = new List<Coroutine>();
 
     public static void Say(string line) => log.Add(line);
-
     public static GameObject Find(string name) => objects.Find(o => o.name == name);
 
     public static void Load(int level)
@@ -46,9 +43,7 @@ public static class Engine
                     m.GetType().GetMethod(method, Type.EmptyTypes)?.Invoke(m, null);
                 }
         foreach (Coroutine c in running)
-            if (!Alive(c.owner))
-                c.done = true;
-            else if (!c.done && (c.inner == null || c.inner.done) && Time.time >= c.until - 0.0001f)
+            if (!c.done && (c.inner == null || c.inner.done) && Time.time >= c.until - 0.0001f)
                 c.Step();
         coroutines.RemoveAll(c => c.done);
         Time.time += Time.deltaTime;
@@ -75,11 +70,10 @@ public class Object
             Component clone = (Component)c.MemberwiseClone();
             clone.gameObject = copy;
             copy.components.Add(clone);
-            // References to the original object point at the copy, as in Unity.
-            for (Type t = clone.GetType(); t != typeof(Component); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (f.GetValue(clone) == source)
-                        f.SetValue(clone, copy);
+            // Public references to the original object point at the copy, as in Unity.
+            foreach (FieldInfo f in clone.GetType().GetFields())
+                if (f.GetValue(clone) == source)
+                    f.SetValue(clone, copy);
         }
         Engine.Say("made " + copy.name + " at " + position);
         return copy;
@@ -112,27 +106,21 @@ public class GameObject : Object
         Engine.objects.Add(this);
     }
 
-    // Stands in for CreatePrimitive(PrimitiveType.Cube) scaled to size: Unity's 24-vertex cube mesh,
-    // 4 vertices a face, shared by its MeshFilter and MeshCollider, and a renderer.
+    // CreatePrimitive(PrimitiveType.Cube) at that size: 24 vertices, 4 a face, one mesh for filter and collider.
     public static GameObject CreateCube(string name, Vector3 size)
     {
         GameObject cube = new GameObject(name);
-        List<Vector3> vertices = new List<Vector3>();
-        List<int> triangles = new List<int>();
-        for (int face = 0; face < 6; face++)
+        Vector3[] vertices = new Vector3[24];
+        for (int i = 0; i < 24; i++)
         {
-            int first = vertices.Count, a = face / 2;
-            triangles.AddRange(new[] { first, first + 1, first + 2, first, first + 2, first + 3 });
-            for (int k = 0; k < 4; k++)
-            {
-                Vector3 corner = size * 0.5f;
-                corner[a] *= face % 2 * 2 - 1;
-                corner[(a + 1) % 3] *= k < 2 ? -1 : 1;
-                corner[(a + 2) % 3] *= k % 3 == 0 ? -1 : 1;
-                vertices.Add(corner);
-            }
+            int axis = i / 8, k = i % 4;
+            vertices[i] = size * 0.5f;
+            vertices[i][axis] *= i / 4 % 2 * 2 - 1;
+            vertices[i][(axis + 1) % 3] *= k < 2 ? -1 : 1;
+            vertices[i][(axis + 2) % 3] *= k % 3 == 0 ? -1 : 1;
         }
-        Mesh mesh = new Mesh { vertices = vertices.ToArray(), triangles = triangles.ToArray() };
+        int[] triangles = Enumerable.Range(0, 36).Select(i => i / 6 * 4 + new[] { 0, 1, 2, 0, 2, 3 }[i % 6]).ToArray();
+        Mesh mesh = new Mesh { vertices = vertices, triangles = triangles };
         mesh.RecalculateNormals();
         cube.AddComponent<MeshFilter>().mesh = mesh;
         cube.AddComponent<MeshCollider>().sharedMesh = mesh;
@@ -149,9 +137,7 @@ public class GameObject : Object
     public Renderer renderer => GetComponent<Renderer>();
     public Collider collider => GetComponent<Collider>();
     public Rigidbody rigidbody => GetComponent<Rigidbody>();
-
     public T GetComponent<T>() where T : Component => (T)GetComponent(typeof(T));
-
     public Component GetComponent(Type type) => components.Find(type.IsInstanceOfType);
 
     public T AddComponent<T>() where T : Component, new()
@@ -180,7 +166,7 @@ public class MonoBehaviour : Behaviour
 
     public Coroutine StartCoroutine(IEnumerator routine)
     {
-        Coroutine coroutine = new Coroutine { routine = routine, owner = this };
+        Coroutine coroutine = new Coroutine { routine = routine };
         coroutine.Step();
         if (!coroutine.done)
             Engine.coroutines.Add(coroutine);
@@ -192,7 +178,6 @@ public class MonoBehaviour : Behaviour
 public class Coroutine
 {
     internal IEnumerator routine;
-    internal MonoBehaviour owner;
     internal Coroutine inner;
     internal float until;
     internal bool done;
@@ -238,10 +223,8 @@ public static class Input
     public static Dictionary<string, float> axes = new Dictionary<string, float>();
     public static HashSet<string> buttonsDown = new HashSet<string>();
 
-    public static bool GetMouseButtonDown(int button) => button == 0 && mouseButtonDown;
-
+    public static bool GetMouseButtonDown(int button) => mouseButtonDown;
     public static bool GetButtonDown(string buttonName) => buttonsDown.Contains(buttonName);
-
     public static float GetAxis(string axisName) => axes.GetValueOrDefault(axisName);
 }
 
@@ -265,9 +248,7 @@ public static class Debug
 public static class Mathf
 {
     public static float Clamp(float value, float min, float max) => Math.Max(min, Math.Min(max, value));
-
     public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-
     public static int RoundToInt(float f) => (int)Math.Round(f);
 }
 
@@ -276,7 +257,6 @@ public static class Random
     static System.Random random = new System.Random();
 
     public static int Range(int min, int max) => random.Next(min, max);
-
     public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
 }
 
@@ -345,12 +325,12 @@ public static class AudioListener
 // A straight line between two keys, held flat outside them.
 public class AnimationCurve
 {
-    float timeStart, valueStart, timeEnd, valueEnd;
+    float[] keys;
 
     public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-        new AnimationCurve { timeStart = timeStart, valueStart = valueStart, timeEnd = timeEnd, valueEnd = valueEnd };
+        new AnimationCurve { keys = new[] { timeStart, valueStart, timeEnd, valueEnd } };
 
-    public float Evaluate(float time) => valueStart + (valueEnd - valueStart) * Mathf.Clamp((time - timeStart) / (timeEnd - timeStart), 0, 1);
+    public float Evaluate(float time) => keys[1] + (keys[3] - keys[1]) * Mathf.Clamp((time - keys[0]) / (keys[2] - keys[0]), 0, 1);
 }
 
 public struct Vector3
@@ -358,7 +338,6 @@ public struct Vector3
     public float x, y, z;
 
     public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
-
     public static Vector3 zero => new Vector3();
 
     public float this[int i]
@@ -370,7 +349,6 @@ public struct Vector3
     public float sqrMagnitude => x * x + y * y + z * z;
     public float magnitude => (float)Math.Sqrt(sqrMagnitude);
     public Vector3 normalized => magnitude > 1e-5f ? this * (1 / magnitude) : zero;
-
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => a + b * -1;
     public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
@@ -414,7 +392,6 @@ public class Transform : Component
     public Vector3 localPosition, localEulerAngles;
     Transform parentTransform;
 
-    // Keeps the world position.
     public Transform parent
     {
         get => parentTransform;
@@ -456,9 +433,7 @@ public class Transform : Component
     }
 
     public Vector3 TransformPoint(Vector3 point) => position + TransformDirection(point);
-
     public Vector3 InverseTransformPoint(Vector3 point) => InverseTransformDirection(point - position);
-
     public void Translate(Vector3 translation) => position += TransformDirection(translation);
 
     public void LookAt(Transform target)
@@ -483,8 +458,7 @@ public class Mesh : Object
             Vector3 a = vertices[triangles[first]];
             normals[triangles[i]] += Vector3.Cross(vertices[triangles[first + 1]] - a, vertices[triangles[first + 2]] - a);
         }
-        for (int i = 0; i < normals.Length; i++)
-            normals[i] = normals[i].normalized;
+        normals = Array.ConvertAll(normals, normal => normal.normalized);
     }
 }
 
@@ -512,10 +486,10 @@ public class Collider : Component
     {
         hitInfo = new RaycastHit { distance = maxDistance };
         int[] t = shape.triangles;
-        for (int i = 0; enabled && gameObject.activeSelf && !destroyed && i < t.Length; i += 3)
+        Vector3[] world = Array.ConvertAll(shape.vertices, transform.TransformPoint);
+        for (int i = 0; enabled && gameObject.activeSelf && i < t.Length; i += 3)
         {
-            Vector3 a = transform.TransformPoint(shape.vertices[t[i]]);
-            Vector3 edge1 = transform.TransformPoint(shape.vertices[t[i + 1]]) - a, edge2 = transform.TransformPoint(shape.vertices[t[i + 2]]) - a;
+            Vector3 a = world[t[i]], edge1 = world[t[i + 1]] - a, edge2 = world[t[i + 2]] - a;
             Vector3 p = Vector3.Cross(ray.direction, edge2), s = ray.origin - a, q = Vector3.Cross(s, edge1);
             float det = Vector3.Dot(edge1, p), u = Vector3.Dot(s, p) / det, w = Vector3.Dot(ray.direction, q) / det, d = Vector3.Dot(edge2, q) / det;
             if (u >= 0 && w >= 0 && u + w <= 1 && d >= 0 && d <= hitInfo.distance)
