@@ -1,5 +1,4 @@
-// The start, in the engine's place: builds the cell in code as level 0, then runs frames from the
-// commands typed on standard input, one a line, and prints what each command's frames did.
+// The start, in the engine's place: builds the cell as level 0, then runs frames from typed commands.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -48,21 +47,21 @@ public static class Cell
         plate.hudCam = hud.AddComponent<Camera>();
         plate.startButton = Cube("start button", V(0, 0, 2), V(1, 0.5f, 0.1f), 0, hud.transform).collider;
         plate.winButton = Hidden(Cube("win button", V(0, 0, 2), V(1, 0.5f, 0.1f), 0, hud.transform));
-        plate.winText = Hidden(Add("win text", V(0, 0.5f, 2), hud.transform));
-        plate.blackScreen = Add("black screen", V(0, 0, 1), hud.transform);
+        plate.winText = Hidden(Add("win text", default, hud.transform));
+        plate.blackScreen = Add("black screen", default, hud.transform);
         plate.blackScreen.AddComponent<Renderer>().material = new Material { values = { ["_Timer"] = 1 } };
         plate.audioSourceDig = plate.gameObject.AddComponent<AudioSource>();
         plate.audioSourceDoor = plate.gameObject.AddComponent<AudioSource>();
         foreach (var field in typeof(Plate).GetFields().Where(f => f.FieldType == typeof(AudioClip)))
             field.SetValue(plate, new AudioClip { name = field.Name });
-        plate.soundDig = new[] { new AudioClip { name = "soundDig 1" }, new AudioClip { name = "soundDig 2" } };
+        plate.soundDig = new[] { new AudioClip { name = "soundDig" } };
         plate.curveShove = AnimationCurve.Linear(0, 0, 0.8f, 1);
         plate.blackThing = Add("hatch", V(0, -0.5f, 0), plate.transform);
-        plate.plate = Cube("plate", V(0, 0, 0), V(0.6f, 0.1f, 0.6f), 12, plate.transform);
+        plate.plate = Cube("plate", default, V(0.6f, 0.1f, 0.6f), 12, plate.transform);
         plate.plate.collider.enabled = false;
         plate.plate.AddComponent<Rigidbody>().isKinematic = true;
-        plate.gunk = Add("gunk", V(0, 0.1f, 0), plate.plate.transform);
-        plate.sporkInGunk = Add("spork in gunk", V(0.1f, 0.1f, 0), plate.plate.transform);
+        plate.gunk = Add("gunk", default, plate.plate.transform);
+        plate.sporkInGunk = Add("spork in gunk", default, plate.plate.transform);
         plate.stepsWalker = Add("steps walker", V(10, 0, 0));
         plate.stepsWalkerAudio = plate.stepsWalker.AddComponent<AudioSource>();
         plate.stepsWalkerAudio.clip = new AudioClip { name = "footsteps" };
@@ -73,21 +72,27 @@ public static class Cell
         view.tag = "MainCamera";
         view.AddComponent<Camera>();
         view.AddComponent<test>();
-        plate.sporkStructure = Hidden(Add("spork structure", V(0.3f, -0.2f, 0.5f), view.transform));
-        plate.sporkActual = Add("spork", V(0, 0, 0), plate.sporkStructure.transform);
+        plate.sporkStructure = Hidden(Add("spork structure", default, view.transform));
+        plate.sporkActual = Add("spork", default, plate.sporkStructure.transform);
         plate.sporkActual.AddComponent<Animator>();
         view.AddComponent<MouseLook>().vertical = true;
         foreach (Behaviour controlOff in new Behaviour[] { view.GetComponent<MouseLook>(), plate.player.AddComponent<MouseLook>(), plate.player.AddComponent<FPSInputController>(), plate.player.AddComponent<CharacterMotor>() })
             controlOff.enabled = false;
         DiggererCubes cubes = plate.player.AddComponent<DiggererCubes>();
         cubes.plateStructure = plate.gameObject;
-        cubes.littleCube = Hidden(Cube("little cube", V(0, 0, 0), V(1, 1, 1), 0));
-        cubes.cubifiedBigCube = Hidden(Cube("cubified big cube", V(0, 0, 0), V(1, 1, 1), 0));
-        cubes.dustCloudPrefab = Hidden(Add("dust cloud", V(0, 0, 0)));
+        cubes.littleCube = Hidden(Cube("little cube", default, V(1, 1, 1), 0));
+        cubes.cubifiedBigCube = Hidden(Cube("cubified big cube", default, V(1, 1, 1), 0));
+        cubes.dustCloudPrefab = Hidden(Add("dust cloud", default));
         cubes.dustCloudPrefab.AddComponent<billboard>().go = cubes.dustCloudPrefab;
         cubes.dustCloudPrefab.AddComponent<selfDestruct>();
         DiggererControl control = plate.player.AddComponent<DiggererControl>();
-        control.meshesParent = Add("dig meshes", V(0, 0, 0)).transform;
+        control.meshesParent = Add("dig meshes", default).transform;
+        control.diggObjects = new[] { Hidden(Cube("dig object", default, V(0.5f, 0.5f, 0.5f), 0)) };
+        Cube("wall", V(-3, 1.5f, 4), V(1, 3, 8), 11);
+        Cube("small wall", V(0, 1.5f, 3), V(2, 2, 1), 11);
+        Cube("exit", V(0, 1.5f, 5), V(2, 2, 1), 13);
+        Cube("door", V(3, 1.5f, 1), V(0.2f, 3, 1.5f), 14);
+        Cube("rubble", V(-1.5f, 0.5f, 3.5f), V(1, 1, 1), 8);
     }
 
     // Runs one command's frames; returns what they did, a line repeated within it once.

@@ -66,6 +66,7 @@ public class DiggererControl : MonoBehaviour
         {
             if (Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2, Screen.height / 2, 0)), out hit, diggRange, diggLayerMask))
             {
+                Digg(hit.point, Quaternion.identity, currentDiggObjectIndex);
             }
         }
     }
