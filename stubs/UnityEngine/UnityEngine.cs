@@ -472,11 +472,13 @@ public class Collider : Component
     public bool enabled = true;
     internal Mesh shape;
 
+    Vector3[] worldVertices => Array.ConvertAll(shape.vertices, transform.TransformPoint);
+
     public Bounds bounds
     {
         get
         {
-            Vector3[] world = Array.ConvertAll(shape.vertices, transform.TransformPoint);
+            Vector3[] world = worldVertices;
             return new Bounds { min = new Vector3(world.Min(v => v.x), world.Min(v => v.y), world.Min(v => v.z)), max = new Vector3(world.Max(v => v.x), world.Max(v => v.y), world.Max(v => v.z)) };
         }
     }
@@ -486,7 +488,7 @@ public class Collider : Component
     {
         hitInfo = new RaycastHit { distance = maxDistance };
         int[] t = shape.triangles;
-        Vector3[] world = Array.ConvertAll(shape.vertices, transform.TransformPoint);
+        Vector3[] world = worldVertices;
         for (int i = 0; enabled && gameObject.activeSelf && i < t.Length; i += 3)
         {
             Vector3 a = world[t[i]], edge1 = world[t[i + 1]] - a, edge2 = world[t[i + 2]] - a;
