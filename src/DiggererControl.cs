@@ -42,6 +42,10 @@ public class DiggererControl : MonoBehaviour
         for (int i = 0; i < hitColliders.Length; i++)
         {
             hitCollider = hitColliders[i] as MeshCollider;
+            if (hitColliders[i].gameObject.GetComponent<MeshFilter>() == null)
+            {
+                continue;
+            }
             meshForMS = hitColliders[i].gameObject.GetComponent<MeshFilter>().mesh;
 
             for (int u = 0; u < meshForMS.vertices.Length; u++)

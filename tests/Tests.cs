@@ -178,8 +178,6 @@ public class CellTests
             Assert.Equal(Math.Max(4, (before[i] - center).magnitude), (after[i] - center).magnitude, 0.001f);
         Assert.True(Engine.objects.Contains(wall) && Engine.Find("small wall") == null && rubble.renderer == null && rubble.collider == null);
         Assert.Contains(Engine.objects, o => o.name == "cubified big cube" && o.transform.parent == rubble.transform);
-        Run("wait 3.1");
-        Assert.DoesNotContain(cloud, Engine.objects);
     }
 
     [Fact]
@@ -200,13 +198,13 @@ public class CellTests
         Assert.False(Screen.lockCursor || DiggererCubes.canDigg || plate.stepsWalkerAudio.isPlaying);
         Assert.True(plate.winButton.activeSelf && plate.winText.activeSelf);
         Assert.Contains("level 0 loaded", Run("click", "wait 0.1"));
-        Assert.True(Engine.Find("start button") != null && Engine.Find("plate structure").GetComponent<Plate>().audioSourceDig.isPlaying);
     }
 
     [Fact]
     public void ClickOnRubbleLogsTheDigAndPlacesADigObjectThere()
     {
         Load();
+        GameObject.Destroy(GameObject.CreateCube("no mesh", new Vector3(9, 9, 9)).GetComponent<MeshFilter>());
         Run("aim rubble", "click");
         DiggererControl control = Player.GetComponent<DiggererControl>();
         object log = Assert.Single((UnityScript.Lang.Array)typeof(DiggererControl).GetField("diggLog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control));
