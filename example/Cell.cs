@@ -102,7 +102,7 @@ public static class Cell
         string[] words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         List<float> numbers = new List<float>();
         int end = words.Length;
-        while (end > 1 && numbers.Count < 2 && float.TryParse(words[end - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out float number))
+        while (end > 1 && numbers.Count < 2 && words[0] is not ("aim" or "show") && float.TryParse(words[end - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out float number))
         {
             numbers.Insert(0, number);
             end--;

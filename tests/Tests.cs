@@ -146,6 +146,7 @@ public class CellTests
         Assert.InRange((walker.position - plate.waypoints[1].position).magnitude, 0, 0.06f);
         Run("wait 1");
         Assert.InRange(walker.position.z, 0.9f, 1.1f);
+        Assert.StartsWith("waypoint 2: position (10.0, 0.0, 3.0)", Run("show waypoint 2")[0]);
     }
 
     [Fact]
