@@ -36,7 +36,7 @@ public class DiggererCubes : MonoBehaviour
         for (int i = 0; i < hitColliders.Length; i++)
         {
             counter = 0;
-            meshFilter = (hitColliders[i].gameObject.GetComponent(typeof(MeshFilter)) as MeshFilter).mesh;
+            meshFilter = hitColliders[i].gameObject.GetComponent<MeshFilter>().mesh;
             meshVertices = meshFilter.vertices;
             meshNormals = meshFilter.normals;
             for (int u = 0; u < meshVertices.Length; u++)
@@ -65,7 +65,7 @@ public class DiggererCubes : MonoBehaviour
             {
             meshFilter.RecalculateNormals();
 
-            (hitColliders[i].gameObject.GetComponent(typeof(MeshCollider)) as MeshCollider).sharedMesh = meshFilter; //WALLZ NOT SOLIDZ
+            hitColliders[i].gameObject.GetComponent<MeshCollider>().sharedMesh = meshFilter; //WALLZ NOT SOLIDZ
             }
         }
     }

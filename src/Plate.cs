@@ -88,7 +88,7 @@ public class Plate : MonoBehaviour
     public void TakeSpork()
     {
         sporkStructure.SetActive(true);
-        (sporkActual.GetComponent(typeof(Animator)) as Animator).Play("idle");
+        sporkActual.GetComponent<Animator>().Play("idle");
 
 
         DiggererCubes.canDigg = true;
@@ -237,7 +237,7 @@ public class Plate : MonoBehaviour
         if (!swinging)
         {
         swinging = true;
-        (sporkActual.GetComponent(typeof(Animator)) as Animator).Play("swinging");
+        sporkActual.GetComponent<Animator>().Play("swinging");
         swinging = false;
         }
 

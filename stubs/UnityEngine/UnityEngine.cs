@@ -137,8 +137,7 @@ public class GameObject : Object
     public Renderer renderer => GetComponent<Renderer>();
     public Collider collider => GetComponent<Collider>();
     public Rigidbody rigidbody => GetComponent<Rigidbody>();
-    public T GetComponent<T>() where T : Component => (T)GetComponent(typeof(T));
-    public Component GetComponent(Type type) => components.Find(type.IsInstanceOfType);
+    public T GetComponent<T>() where T : Component => (T)components.Find(c => c is T);
 
     public T AddComponent<T>() where T : Component, new()
     {
