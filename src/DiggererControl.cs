@@ -36,12 +36,10 @@ public class DiggererControl : MonoBehaviour
 
         Collider[] hitColliders = Physics.OverlapSphere(position, diggSize);
 
-        MeshCollider hitCollider;
         Mesh meshForMS;
         Vector3 vert;
         for (int i = 0; i < hitColliders.Length; i++)
         {
-            hitCollider = hitColliders[i] as MeshCollider;
             if (hitColliders[i].gameObject.GetComponent<MeshFilter>() == null)
             {
                 continue;

@@ -28,7 +28,6 @@ public class DiggererCubes : MonoBehaviour
         Collider[] hitColliders = Physics.OverlapSphere(position, size, 1 << 11);
         int counter = 0;
         Mesh meshFilter;
-        int numberUnwantedAllTimes = 0;
         Vector3 vert = Vector3.zero;
         Vector3[] meshVertices = null;
         Vector3[] meshNormals = null;
@@ -59,7 +58,6 @@ public class DiggererCubes : MonoBehaviour
             if (counter == 24)
             {
                 Destroy(hitColliders[i].gameObject);
-                numberUnwantedAllTimes++;
             }
             else
             {
