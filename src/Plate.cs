@@ -36,8 +36,8 @@ public class Plate : MonoBehaviour
     public GameObject stepsWalker;
     public AudioSource stepsWalkerAudio;
     public float stepsWalkerSpeed = 2;
-    private float currentWaypoint = 0;
-    private float ascDesc = 1;
+    private int currentWaypoint = 0;
+    private int ascDesc = 1;
     private bool walking = false;
     public Transform[] waypoints;
     private Vector3 currentTarget = Vector3.zero;
@@ -359,7 +359,7 @@ public class Plate : MonoBehaviour
                         ascDesc *= -1;
 
 
-                WalkTowards(waypoints[(int)currentWaypoint].position);
+                WalkTowards(waypoints[currentWaypoint].position);
 
             }
         }

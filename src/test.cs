@@ -23,7 +23,7 @@ public void Update () {
         if (col == null || col.sharedMesh == null)
             return;
 
-        Mesh mesh = col.sharedMesh as Mesh;
+        Mesh mesh = col.sharedMesh;
         Vector3[] vertices = mesh.vertices;
         int[] triangles = mesh.triangles;
 
