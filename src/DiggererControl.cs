@@ -36,7 +36,7 @@ public class DiggererControl : MonoBehaviour
 
         Collider[] hitColliders = Physics.OverlapSphere(position, diggSize);
 
-        Mesh meshForMS;
+        Mesh mesh;
         Vector3 vert;
         for (int i = 0; i < hitColliders.Length; i++)
         {
@@ -44,11 +44,11 @@ public class DiggererControl : MonoBehaviour
             {
                 continue;
             }
-            meshForMS = hitColliders[i].gameObject.GetComponent<MeshFilter>().mesh;
+            mesh = hitColliders[i].gameObject.GetComponent<MeshFilter>().mesh;
 
-            for (int u = 0; u < meshForMS.vertices.Length; u++)
+            for (int u = 0; u < mesh.vertices.Length; u++)
             {
-                vert = meshForMS.vertices[u] - position;
+                vert = mesh.vertices[u] - position;
                 if (vert.sqrMagnitude > diggSize * diggSize)
                 {
 

@@ -27,7 +27,7 @@ public class DiggererCubes : MonoBehaviour
         //creates holes in the walls and deletes some walls
         Collider[] hitColliders = Physics.OverlapSphere(position, size, 1 << 11);
         int counter = 0;
-        Mesh meshFilter;
+        Mesh mesh;
         Vector3 vert = Vector3.zero;
         Vector3[] meshVertices = null;
         Vector3[] meshNormals = null;
@@ -35,9 +35,9 @@ public class DiggererCubes : MonoBehaviour
         for (int i = 0; i < hitColliders.Length; i++)
         {
             counter = 0;
-            meshFilter = hitColliders[i].gameObject.GetComponent<MeshFilter>().mesh;
-            meshVertices = meshFilter.vertices;
-            meshNormals = meshFilter.normals;
+            mesh = hitColliders[i].gameObject.GetComponent<MeshFilter>().mesh;
+            meshVertices = mesh.vertices;
+            meshNormals = mesh.normals;
             for (int u = 0; u < meshVertices.Length; u++)
             {
                 vert = hitColliders[i].transform.TransformPoint(meshVertices[u]); // lets go!
@@ -52,8 +52,8 @@ public class DiggererCubes : MonoBehaviour
                     meshVertices[u] = hitColliders[i].transform.InverseTransformPoint(vert);
                 }
             }
-            meshFilter.vertices = meshVertices;
-            meshFilter.normals = meshNormals;
+            mesh.vertices = meshVertices;
+            mesh.normals = meshNormals;
 
             if (counter == 24)
             {
@@ -61,9 +61,9 @@ public class DiggererCubes : MonoBehaviour
             }
             else
             {
-            meshFilter.RecalculateNormals();
+            mesh.RecalculateNormals();
 
-            hitColliders[i].gameObject.GetComponent<MeshCollider>().sharedMesh = meshFilter; //WALLZ NOT SOLIDZ
+            hitColliders[i].gameObject.GetComponent<MeshCollider>().sharedMesh = mesh; //WALLZ NOT SOLIDZ
             }
         }
     }
