@@ -1,13 +1,11 @@
-using System;
 using UnityEngine;
 
-[Serializable]
 public class selfDestruct : MonoBehaviour
 {
     public float time = 3f;
     private float timer;
 
-    public virtual void Update()
+    public void Update()
     {
         timer += Time.deltaTime;
 
